@@ -196,3 +196,208 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    public class MI8HookTests : SceneTest
+    {
+        private MI8Hook hook;
+        private FVRViveHand hand;
+        private Rigidbody cargo;
+
+        public MI8HookTests()
+        {
+            hook = new GameObject("Hook").AddComponent<MI8Hook>();
+            hook.rig = hook.gameObject.AddComponent<Rigidbody>();
+            hook.rig.useGravity = false;
+            hook.grab = hook.gameObject.AddComponent<FVRPhysicalObject>();
+            hook.physic = Child(hook.gameObject, "Physic");
+            hook.Hook = Child(hook.gameObject, "Claw");
+            hand = Hand("RightHand");
+            cargo = new GameObject("Crate").AddComponent<Rigidbody>();
+            cargo.useGravity = false;
+        }
+
+        private void Touch(GameObject obj)
+        {
+            Collider collider = obj.GetComponent<Collider>() ?? obj.AddComponent<Collider>();
+            hook.gameObject.SendMessage("OnCollisionStay", new Collision(collider, new ContactPoint(obj.transform.position, Vector3.up)));
+        }
+
+        [Fact]
+        public void HeldHookWithTriggerPulledLatchesWhatItTouchesAndAFreshPullReleasesIt()
+        {
+            Grab(hook.grab, hand);
+            hand.Input.TriggerFloat = 0.9f;
+            EngineLoop.Frame(0.02f);
+            Touch(cargo.gameObject);
+            Assert.Same(cargo, hook.FJ.connectedBody);
+            Assert.False(hook.grab.m_isHeld);
+            EngineLoop.Run(1f);
+            Assert.False(hook.physic.activeSelf);
+            Assert.True(hook.rig.drag > 0.5f);
+            Grab(hook.grab, hand);
+            EngineLoop.Frame(0.02f);
+            Assert.True(hook.FJ == null);
+            Assert.Null(hook.GetComponent<FixedJoint>());
+            EngineLoop.Run(1f);
+            Assert.True(hook.physic.activeSelf);
+        }
+
+        [Fact]
+        public void NothingLatchesUnlessHeldWithTheTriggerPastThreshold()
+        {
+            Touch(cargo.gameObject);
+            Grab(hook.grab, hand);
+            hand.Input.TriggerFloat = 0.75f;
+            Touch(cargo.gameObject);
+            Touch(new GameObject("Wall"));
+            Assert.True(hook.FJ == null);
+            hand.Input.TriggerFloat = 1f;
+            GameObject handle = Child(cargo.gameObject, "CrateHandle");
+            Touch(handle);
+            Assert.Same(cargo, hook.FJ.connectedBody);
+        }
+    }
+
+    public class HelicopterHoverControlTests : SceneTest
+    {
+        private HelicopterHoverControl heli;
+
+        public HelicopterHoverControlTests()
+        {
+            heli = new GameObject("MI8").AddComponent<HelicopterHoverControl>();
+            heli.plane = heli.gameObject.AddComponent<Rigidbody>();
+            heli.plane.useGravity = false;
+            heli.transform.position = new Vector3(0f, 50f, 0f);
+            heli.SpawnRopes = Child(heli.gameObject, "RopeHandle").AddComponent<FVRInteractiveObject>();
+            heli.RopeHolder = Child(heli.gameObject, "RopeHolder");
+            heli.RopeHolder.transform.localPosition = new Vector3(0f, -2f, 0f);
+            heli.trunk = Child(heli.gameObject, "Trunk");
+            heli.MainKnot = Child(heli.RopeHolder, "Knot");
+            heli.MainRope = Child(heli.gameObject, "MainRope").AddComponent<LineRenderer>();
+            heli.rope1 = Child(heli.gameObject, "Rope1").AddComponent<LineRenderer>();
+            heli.rope2 = Child(heli.gameObject, "Rope2").AddComponent<LineRenderer>();
+            heli.rope3 = Child(heli.gameObject, "Rope3").AddComponent<LineRenderer>();
+            heli.rope4 = Child(heli.gameObject, "Rope4").AddComponent<LineRenderer>();
+            heli.hook1 = HookPrefab("Hook1");
+            heli.hook2 = HookPrefab("Hook2");
+            heli.hook3 = HookPrefab("Hook3");
+            heli.hook4 = HookPrefab("Hook4");
+            heli.hookname1 = "Hook1(Clone)";
+            heli.hookname2 = "Hook2(Clone)";
+            heli.hookname3 = "Hook3(Clone)";
+            heli.hookname4 = "Hook4(Clone)";
+            heli.stickname = "Stick";
+            heli.throttlename = "Throttle";
+            heli.realstickname = "RealStick";
+            heli.realthrottlename = "RealThrottle";
+            heli.switchonoff = Switch(heli.gameObject, "HoverSwitch");
+            heli.thrGeo = Child(heli.gameObject, "Collective").transform;
+            heli.StickLeverX = Child(heli.gameObject, "StickX").transform;
+            heli.StickLeverY = Child(heli.gameObject, "StickY").transform;
+            heli.Rud = Child(heli.gameObject, "Pedals").transform;
+            heli.Rud.localEulerAngles = new Vector3(0f, 90f, 0f);
+            heli.StickLeverY.localEulerAngles = new Vector3(0f, 15f, 0f);
+        }
+
+        private static FVRObject HookPrefab(string name)
+        {
+            GameObject prefab = new GameObject(name) { tag = "PlayerHand" };
+            prefab.AddComponent<Rigidbody>();
+            return new FVRObject(prefab);
+        }
+
+        private GameObject[] Hooks()
+        {
+            return new[] { heli.hookObj1, heli.hookObj2, heli.hookObj3, heli.hookObj4 };
+        }
+
+        [Fact]
+        public void GrabbingTheHandleSpawnsFourHooksOnSpringsAndGrabbingAgainReelsThemIn()
+        {
+            EngineLoop.Frame(0.02f);
+            Assert.False(heli.RopeHolder.activeSelf);
+            heli.SpawnRopes.m_isHeld = true;
+            EngineLoop.Run(0.1f);
+            Assert.False(heli.SpawnRopes.m_isHeld);
+            Assert.True(heli.spawned);
+            Assert.False(heli.trunk.activeSelf);
+            Assert.True(heli.RopeHolder.activeSelf);
+            Assert.Equal(4, GameObject.FindGameObjectsWithTag("PlayerHand").Length);
+            foreach (GameObject hook in Hooks())
+            {
+                SpringJoint spring = hook.GetComponent<SpringJoint>();
+                Assert.Same(heli.plane, spring.connectedBody);
+                Assert.Equal(15f, spring.maxDistance);
+                Assert.Equal(1000f, spring.spring);
+                Assert.False(spring.autoConfigureConnectedAnchor);
+            }
+            Assert.True(Vector3.Distance(heli.hookObj3.transform.position, heli.rope3.GetPosition(0)) < 0.1f);
+            Assert.True(Vector3.Distance(heli.MainKnot.transform.position, heli.rope3.GetPosition(1)) < 0.1f);
+            Assert.Equal(heli.RopeHolder.transform.position, heli.MainRope.GetPosition(0));
+            Vector3 center = (heli.hookObj1.transform.position + heli.hookObj2.transform.position + heli.hookObj3.transform.position + heli.hookObj4.transform.position) * 0.25f;
+            Assert.True(Vector3.Distance(Vector3.Lerp(center, heli.transform.position, 0.2f), heli.MainKnot.transform.position) < 0.1f);
+
+            EngineLoop.Run(0.5f);
+            heli.SpawnRopes.m_isHeld = true;
+            EngineLoop.Run(1f);
+            Assert.False(heli.spawned);
+            Assert.True(heli.hookObj1.GetComponent<Rigidbody>().isKinematic);
+            Assert.True(Vector3.Distance(heli.hookObj1.transform.position, heli.RopeHolder.transform.position) < 1f);
+            EngineLoop.Run(2f);
+            Assert.Empty(GameObject.FindGameObjectsWithTag("PlayerHand"));
+            Assert.False(heli.RopeHolder.activeSelf);
+            Assert.Equal(heli.RopeHolder.transform.position, heli.rope2.GetPosition(0));
+            Assert.True(heli.trunk.activeSelf);
+            Assert.Equal(2.5f, heli.cddelete);
+        }
+
+        [Fact]
+        public void AMissingHookRemovesTheRest()
+        {
+            heli.SpawnRopes.m_isHeld = true;
+            EngineLoop.Run(0.1f);
+            Object.Destroy(heli.hookObj3);
+            EngineLoop.Run(0.1f);
+            Assert.Empty(GameObject.FindGameObjectsWithTag("PlayerHand"));
+            Assert.Equal(heli.RopeHolder.transform.position, heli.rope1.GetPosition(1));
+        }
+
+        [Fact]
+        public void WithNobodyAtTheControlsItHoldsHeightHeadingAndPosition()
+        {
+            heli.switchonoff.m_isLargeAperture = false;
+            EngineLoop.Frame(0.02f);
+            Assert.True(heli.HoverMode);
+            Assert.Equal(50f, heli.hoverPosition.y, 3);
+            heli.plane.velocity = new Vector3(2f, -1f, 0f);
+            heli.transform.eulerAngles = new Vector3(0f, 10f, 0f);
+            EngineLoop.Run(1f);
+            Assert.True(heli.thrGeo.localEulerAngles.z > 0.413f * 60f + 10f);
+            Assert.True(heli.StickLeverY.localEulerAngles.y < 12f);
+            Assert.True(heli.Rud.localEulerAngles.y < 88f);
+            heli.plane.velocity = Vector3.zero;
+            heli.transform.eulerAngles = Vector3.zero;
+            heli.transform.position = heli.hoverPosition;
+            EngineLoop.Run(1f);
+            Assert.Equal(0.413f * 60f, heli.thrGeo.localEulerAngles.z, 1);
+            Assert.Equal(15f, heli.StickLeverY.localEulerAngles.y, 1);
+            Assert.True(heli.Rud.localEulerAngles.y > 90f);
+        }
+
+        [Fact]
+        public void WithTheSwitchOnOrSomeoneAtTheControlsItLeavesTheLeversAlone()
+        {
+            heli.plane.velocity = new Vector3(2f, -1f, 0f);
+            EngineLoop.Run(0.5f);
+            Assert.False(heli.HoverMode);
+            heli.switchonoff.m_isLargeAperture = false;
+            new GameObject("RealThrottle") { tag = "Player" };
+            EngineLoop.Run(0.5f);
+            Assert.False(heli.HoverMode);
+            Assert.Equal(0f, heli.thrGeo.localEulerAngles.z);
+            Assert.Equal(90f, heli.Rud.localEulerAngles.y);
+        }
+    }
+}

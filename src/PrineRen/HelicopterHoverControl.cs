@@ -371,10 +371,11 @@ namespace PrineRen
             {
                 // Clearing held here is what re-arms the grab toggle for the next press.
                 held = false;
-                if (hookObj1 != null  && hookObj2 != null  && hookObj3 != null  && hookObj4 != null)
+                if (spawned && hookObj1 != null  && hookObj2 != null  && hookObj3 != null  && hookObj4 != null)
                 {
-                    // Hooks that are not being held fall and collide normally, so they can swing
-                    // on their springs.
+                    // While the ropes are out, hooks that are not being held fall and collide
+                    // normally, so they can swing on their springs; while reeling in they stay
+                    // kinematic.
                     if (hookObj1.GetComponent<Rigidbody>() != null) {hookObj1.GetComponent<Rigidbody>().useGravity = true; hookObj1.GetComponent<Rigidbody>().isKinematic = false;}
                     if (hookObj2.GetComponent<Rigidbody>() != null) {hookObj2.GetComponent<Rigidbody>().useGravity = true; hookObj2.GetComponent<Rigidbody>().isKinematic = false;}
                     if (hookObj3.GetComponent<Rigidbody>() != null) {hookObj3.GetComponent<Rigidbody>().useGravity = true; hookObj3.GetComponent<Rigidbody>().isKinematic = false;}
