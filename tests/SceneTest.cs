@@ -23,7 +23,7 @@ namespace Tests
         protected static GameObject Child(GameObject parent, string name)
         {
             GameObject obj = new GameObject(name);
-            if (parent != null) obj.transform.SetParent(parent.transform);
+            if (parent != null) obj.transform.SetParent(parent.transform, false);
             return obj;
         }
 

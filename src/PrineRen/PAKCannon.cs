@@ -104,7 +104,7 @@ namespace PrineRen
                     vMount.transform.localEulerAngles = new Vector3(30, 0, 0);
                     vMount.transform.Rotate(0 * Time.deltaTime, 0, 0);
                 }
-                if (vMount.transform.localEulerAngles.x < 15f)
+                else if (vMount.transform.localEulerAngles.x < 15f)
                 {
                     vMount.transform.localEulerAngles = new Vector3(15, 0, 0);
                     vMount.transform.Rotate(0 * Time.deltaTime, 0, 0);
