@@ -522,10 +522,10 @@ namespace ElveFen
                         Vector2 max = Vector2.Min(new Vector2(renderWidth, renderHeight), screenRectOffset + new Vector2(width, height));
                         if (max.x <= min.x || max.y <= min.y) { count = 0; break; }
                         int rectEdge = edge - 4;
-                        a = new Vector2((rectEdge == 0 || rectEdge == 3) ? max.x : min.x,
+                        a = new Vector2((rectEdge == 0 || rectEdge == 3) ? min.x : max.x,
                                         (rectEdge >= 2) ? max.y : min.y);
                         int nextRectEdge = (rectEdge + 1) % 4;
-                        b = new Vector2((nextRectEdge == 0 || nextRectEdge == 3) ? max.x : min.x,
+                        b = new Vector2((nextRectEdge == 0 || nextRectEdge == 3) ? min.x : max.x,
                                         (nextRectEdge >= 2) ? max.y : min.y);
                     }
                     int output = 0;
