@@ -47,6 +47,22 @@ namespace Tests
             Assert.Equal(start.ROT.angularVelocity.y, start.ROTt.angularVelocity.y);
             Assert.NotEqual(Quaternion.identity.eulerAngles, start.ROT.transform.localEulerAngles);
         }
+
+        [Fact]
+        public void ShortStartSoundFailsAndWindsTheRotorDownThroughTheCooldown()
+        {
+            coldstart3 start = Build(3f);
+            SwitchOnAndStart(start);
+            EngineLoop.Run(4f);
+            Assert.True(start.StartFailed);
+            Assert.True(start.EngineSwitch.m_isLargeAperture);
+            Assert.True(start.Engine.m_isLargeAperture);
+            float speed = start.ROT.angularVelocity.y;
+            EngineLoop.Run(50f);
+            Assert.True(start.ROT.angularVelocity.y < speed * 0.01f);
+            Assert.False(start.StartFailed);
+            Assert.Equal(75f, start.cd);
+        }
     }
 }
 

@@ -271,6 +271,11 @@ namespace Tests
             pak.vWheel.angularVelocity = new Vector3(-5f, 0f, 0f);
             EngineLoop.Run(1f);
             Assert.Equal(15f, pak.vMount.transform.localEulerAngles.x, 3);
+            hands[1].transform.position = new Vector3(0f, 1f, -1.5f);
+            pak.gun.Chamber.IsFull = false;
+            EngineLoop.Frame(0.02f);
+            Assert.Single(SM.Played);
+            Assert.Equal(Vector3.zero, pak.main.velocity);
             Object.Destroy(pak.gun.gameObject);
             EngineLoop.Run(0.1f);
             Assert.True(pak == null);

@@ -19,7 +19,6 @@ namespace UnityEngine
 
         public static void Log(object message) { Write("Log", message); }
         public static void Log(object message, Object context) { Write("Log", message); }
-        public static void LogWarning(object message) { Write("Warning", message); }
         public static void LogWarning(object message, Object context) { Write("Warning", message); }
         public static void LogError(object message) { Write("Error", message); }
         public static void LogError(object message, Object context) { Write("Error", message); }
@@ -31,7 +30,7 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags { None, HideAndDontSave }
+    public enum HideFlags { HideAndDontSave }
 
     public class HeaderAttribute : Attribute
     {

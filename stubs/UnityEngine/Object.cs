@@ -49,12 +49,6 @@ namespace UnityEngine
             return (Object)MemberwiseClone();
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            GameObject source = (GameObject)(Object)original;
-            return (T)(Object)EngineLoop.Copy(source, source.transform.position, source.transform.rotation);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)(Object)EngineLoop.Copy((GameObject)(Object)original, position, rotation);

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     public enum ForceMode { Force, Impulse, VelocityChange }
 
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum QueryTriggerInteraction { Collide }
 
     public struct LayerMask
     {
