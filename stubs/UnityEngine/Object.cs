@@ -70,10 +70,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private readonly Transform ownTransform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;

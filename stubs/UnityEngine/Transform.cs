@@ -13,11 +13,7 @@ namespace UnityEngine
         private Quaternion ownRotation = Quaternion.identity;
         private Vector3 ownScale = Vector3.one;
 
-        public Transform parent
-        {
-            get { return parentTransform; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent { get { return parentTransform; } }
 
         public void SetParent(Transform value)
         {
