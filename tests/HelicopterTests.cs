@@ -98,7 +98,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FullColdStartSpinsTheRotorUpThenHandsOverToTheRpmRamp()
+        public void FullColdStartSpinsTheRotorUpThenHandsOverToTheRpmRampUntilTheEngineLeverShutsItDown()
         {
             coldstart2 start = Build(false);
             SwitchAllOn(start);
@@ -115,6 +115,29 @@ namespace Tests
             Assert.True(start.ROT.angularVelocity.y > 1500f);
             Assert.True(start.ROTt.angularVelocity.y > start.ROT.angularVelocity.y * 1.99f);
             Assert.Equal(start.ROT.angularVelocity.y, start.RotLeanPlate.angularVelocity.y);
+            start.EngineLever.m_isLargeAperture = true;
+            EngineLoop.Frame(0.02f);
+            Assert.True(start.StartFailed);
+            ClearsAfterTheCooldownAndStartsAgain(start);
+        }
+
+        // The failure holds the engine switch off until the cooldown runs out and the rotor has
+        // wound down; then a new start (engine lever on, APU start switch pressed) takes.
+        private static void ClearsAfterTheCooldownAndStartsAgain(coldstart2 start)
+        {
+            EngineLoop.Run(45f);
+            Assert.True(start.StartFailed);
+            Assert.True(start.EngineSwitch.m_isLargeAperture);
+            EngineLoop.Run(10f);
+            Assert.False(start.StartFailed);
+            Assert.Equal(75f, start.cd);
+            start.APUStart.clip = AudioClip.Create("APUStart", 10000, 1, 1000, false);
+            start.EngineLever.m_isLargeAperture = false;
+            start.APU.m_isLargeAperture = false;
+            EngineLoop.Run(11f);
+            Assert.False(start.StartFailed);
+            Assert.False(start.EngineSwitch.m_isLargeAperture);
+            Assert.True(start.ROT.angularVelocity.y > 375f);
         }
 
         [Fact]
@@ -137,7 +160,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TooShortAStartSoundFailsAndHoldsTheCooldown()
+        public void TooShortAStartSoundFailsUntilTheCooldownRunsOut()
         {
             coldstart2 start = Build(false, 2f);
             SwitchAllOn(start);
@@ -146,12 +169,10 @@ namespace Tests
             EngineLoop.Run(3f);
             Assert.True(start.StartFailed);
             Assert.True(start.EngineSwitch.m_isLargeAperture);
-            float cooldown = start.cd;
             float speed = start.ROT.angularVelocity.y;
             EngineLoop.Run(2f);
-            Assert.True(start.cd < cooldown && start.cd > 0f);
             Assert.True(start.ROT.angularVelocity.y < speed);
-            Assert.True(start.EngineSwitch.m_isLargeAperture);
+            ClearsAfterTheCooldownAndStartsAgain(start);
         }
 
         [Fact]

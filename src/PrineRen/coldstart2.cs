@@ -460,9 +460,9 @@ namespace PrineRen
 					ROT.angularVelocity.y = Mathf.Lerp(ROT.angularVelocity.y, 0, Time.deltaTime * 0.25f);
 					ROTt.angularVelocity.y = ROT.angularVelocity.y;
 				}
-				// Unlike the simplified branch, the failure clears only once the rotor has reached
-				// exactly zero; the lerp towards 0 may take a long time to get there.
-				if (cd <= 0 && ROT.angularVelocity.y == 0)
+				// Unlike the simplified branch, the failure clears only once the rotor has all but
+				// stopped (under 1 degree per second); the lerp towards 0 never reaches exactly zero.
+				if (cd <= 0 && ROT.angularVelocity.y < 1)
 				{
 					StartFailed = false;
 					cd = 75;
