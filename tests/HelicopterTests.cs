@@ -404,13 +404,17 @@ namespace Tests
         [Fact]
         public void WithNobodyAtTheControlsItHoldsHeightHeadingAndPosition()
         {
+            heli.defaultAngleX = 6f;
+            heli.StickLeverX.localEulerAngles = new Vector3(21f, 0f, 0f);
             heli.switchonoff.m_isLargeAperture = false;
             EngineLoop.Frame(0.02f);
             Assert.True(heli.HoverMode);
             Assert.Equal(50f, heli.hoverPosition.y, 3);
-            heli.plane.velocity = new Vector3(2f, -1f, 0f);
+            Assert.Equal(21f, heli.StickLeverX.localEulerAngles.x, 1);
+            heli.plane.velocity = new Vector3(2f, -1f, 1f);
             heli.transform.eulerAngles = new Vector3(0f, 10f, 0f);
             EngineLoop.Run(1f);
+            Assert.True(heli.StickLeverX.localEulerAngles.x < 18f);
             Assert.True(heli.thrGeo.localEulerAngles.z > 0.413f * 60f + 10f);
             Assert.True(heli.StickLeverY.localEulerAngles.y < 12f);
             Assert.True(heli.Rud.localEulerAngles.y < 88f);
@@ -420,6 +424,7 @@ namespace Tests
             EngineLoop.Run(1f);
             Assert.Equal(0.413f * 60f, heli.thrGeo.localEulerAngles.z, 1);
             Assert.Equal(15f, heli.StickLeverY.localEulerAngles.y, 1);
+            Assert.Equal(21f, heli.StickLeverX.localEulerAngles.x, 1);
             Assert.True(heli.Rud.localEulerAngles.y > 90f);
         }
 

@@ -560,8 +560,9 @@ namespace PrineRen
             // Convert desired movement into desired tilt.
             // If helicopter is moving forward instead of backward,
             // it needs to pitch backward slightly, and vice versa.
+            // A positive X angle tilts the nose down, so pitch keeps the correction's sign.
             float desiredPitch =
-                -localVelocityCorrection.z * maxHoverTilt;
+                localVelocityCorrection.z * maxHoverTilt;
 
             float desiredRoll =
                 -localVelocityCorrection.x * maxHoverTilt;
@@ -760,9 +761,9 @@ namespace PrineRen
 
             float angle = NormalizeAngle(StickLeverX.localEulerAngles.x);
 
-            // This is the inverse of the 0..30 degree mapping. 15 degrees reads as 0, and 30
-            // degrees reads as 1.
-            return Mathf.Clamp((angle - 15f) / 15f, -1f, 1f);
+            // This is the inverse of ApplyStickX. 15 degrees plus the offset reads as 0, and 30
+            // degrees plus the offset reads as 1.
+            return Mathf.Clamp((angle - defaultAngleX - 15f) / 15f, -1f, 1f);
         }
 
         private float GetStickYNormalized()
