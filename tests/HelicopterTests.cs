@@ -370,6 +370,13 @@ namespace Tests
                 Assert.Equal(1000f, spring.spring);
                 Assert.False(spring.autoConfigureConnectedAnchor);
             }
+            for (int i = 0; i < 4; ++i)
+            {
+                SpringJoint[] springs = Hooks()[i].GetComponents<SpringJoint>();
+                Assert.Equal(2, springs.Length);
+                Assert.Same(Hooks()[(i + 1) % 4].GetComponent<Rigidbody>(), springs[1].connectedBody);
+                Assert.Equal(2f, springs[1].maxDistance);
+            }
             Assert.True(Vector3.Distance(heli.hookObj3.transform.position, heli.rope3.GetPosition(0)) < 0.1f);
             Assert.True(Vector3.Distance(heli.MainKnot.transform.position, heli.rope3.GetPosition(1)) < 0.1f);
             Assert.Equal(heli.RopeHolder.transform.position, heli.MainRope.GetPosition(0));
@@ -406,11 +413,13 @@ namespace Tests
         {
             heli.defaultAngleX = 6f;
             heli.StickLeverX.localEulerAngles = new Vector3(21f, 0f, 0f);
+            heli.thrGeo.localEulerAngles = new Vector3(0f, 0f, -2f);
             heli.switchonoff.m_isLargeAperture = false;
             EngineLoop.Frame(0.02f);
             Assert.True(heli.HoverMode);
             Assert.Equal(50f, heli.hoverPosition.y, 3);
             Assert.Equal(21f, heli.StickLeverX.localEulerAngles.x, 1);
+            Assert.True(heli.thrGeo.localEulerAngles.z < 15f);
             heli.plane.velocity = new Vector3(2f, -1f, 1f);
             heli.transform.eulerAngles = new Vector3(0f, 10f, 0f);
             EngineLoop.Run(1f);

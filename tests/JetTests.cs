@@ -55,6 +55,18 @@ namespace Tests
         }
 
         [Fact]
+        public void WithOnlyALinkTheMarkGoesToTheLink()
+        {
+            SosigLink link = new GameObject("Link").AddComponent<SosigLink>();
+            link.transform.position = new Vector3(-20f, 0f, 60f);
+            new GameObject("F14DRadar").AddComponent<AIM54guide2>().sosigLink = link;
+            new GameObject("AIM54Mark");
+            missile.countdown = 24.5f;
+            EngineLoop.Frame(0.02f);
+            Assert.Equal(link.transform.position, missile.ownmark.transform.position);
+        }
+
+        [Fact]
         public void AnyCollisionDetonatesAndTheMainRocketTakesOverPastFive()
         {
             EngineLoop.Frame(0.02f);
@@ -198,6 +210,12 @@ namespace Tests
             Assert.Equal(30f, pod.vMount.transform.localEulerAngles.x, 0);
             Assert.Equal(20f, pod.hMount.transform.localEulerAngles.y, 0);
 
+            pod.vWheel.angularVelocity = pod.transform.rotation * new Vector3(-3f, 0f, 0f);
+            EngineLoop.Run(2f);
+            Assert.InRange(Mathf.DeltaAngle(0f, pod.vMount.transform.localEulerAngles.x), -1f, 0f);
+            Assert.False(pod.RotLock.activeSelf);
+
+            pod.vWheel.angularVelocity = Vector3.zero;
             pod.vMount.transform.localEulerAngles = new Vector3(86f, 0f, 0f);
             pod.hWheel.angularVelocity = pod.transform.rotation * new Vector3(0f, 0f, 2f);
             pod.podTrigger.transform.localEulerAngles = new Vector3(0f, 60f, 0f);
@@ -421,6 +439,10 @@ namespace Tests
             Assert.False(cs.HUD.activeSelf || cs.throttlecol.enabled);
             foreach (AR15HandleSightFlipper flipper in new[] { cs.battery, cs.butt1, cs.butt2, cs.butt3, cs.butt4, cs.butt5, cs.butt6, cs.StartBut })
                 flipper.m_isLargeAperture = false;
+            EngineLoop.Run(2f);
+            Assert.True(cs.csEnd);
+            Assert.Equal(0f, cs.engineloopL.volume);
+            cs.StartBut.Flipsight.localEulerAngles = new Vector3(89.5f, 0f, 0f);
             EngineLoop.Run(10f);
             Assert.True(cs.engineloopL.volume > 0.3f);
             Assert.Equal(0f, cs.engineloopR.volume);
@@ -440,6 +462,10 @@ namespace Tests
             Assert.True(cs.engineloopR.pitch < 0.6f);
             Assert.False(cs.HUD.activeSelf || cs.throttlecol.enabled || cs.stickcol.enabled);
             Assert.Equal(Vector3.zero, cs.throttle.transform.localEulerAngles);
+            cs.butt4.m_isLargeAperture = false;
+            EngineLoop.Run(25f);
+            Assert.False(cs.csEnd);
+            Assert.True(cs.engineloopL.volume > 0.9f && cs.isrighton);
         }
 
         [Fact]
@@ -506,6 +532,10 @@ namespace Tests
             EngineLoop.Run(0.1f);
             Assert.True(utils.MaxAOA.activeSelf);
             Assert.False(utils.OverG.activeSelf);
+            Angle(utils.AOA, 5f);
+            EngineLoop.Run(0.1f);
+            Assert.False(utils.MaxAOA.activeSelf || utils.OverG.activeSelf);
+            Assert.True(utils.CheckGear.activeSelf);
 
             Angle(utils.StickX, 30f);
             EngineLoop.Run(1f);

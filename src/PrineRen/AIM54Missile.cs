@@ -162,11 +162,11 @@ namespace PrineRen
                 }
                 if (mark.activeInHierarchy)
                 {
-                    // With an enemy set, ownmark always ends on the enemy. With only a link,
-                    // ownmark keeps its previous position.
+                    // With an enemy set, ownmark always ends on the enemy. With only a link, it
+                    // goes to the link.
                     ownmark.SetActive(true);
                    
-                    if(link != null && enemy != null)
+                    if(link != null)
                     {
                         ownmark.transform.position = link.transform.position;
                     }
@@ -201,6 +201,9 @@ namespace PrineRen
                         GameObject.Instantiate(explosion, transform.position, transform.rotation);
 
                         Destroy(gameObject);
+                        // Destroy waits for the frame's end; this keeps the enemy check below from
+                        // making a second pair of explosions.
+                        return;
                     }
                 }
                 if(enemy != null)

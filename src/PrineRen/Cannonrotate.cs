@@ -49,13 +49,15 @@ namespace PrineRen
             
 
             //縦のモーター操作
+            // Euler x reads a tilt just below zero as about 359, so elevation is read signed
+            // (DeltaAngle from 0) wherever it is compared.
             if (localVelV.x >= 1 || localVelV.x <= -1)
             {
-                if (vMount.transform.localEulerAngles.x > 90)
+                if (Mathf.DeltaAngle(0, vMount.transform.localEulerAngles.x) > 90)
                 {
                     vMount.transform.localEulerAngles = new Vector3(90, 0, 0);
                     vMount.transform.Rotate(-(0 * Time.deltaTime), 0,0);
-                }if(vMount.transform.localEulerAngles.x < 0)
+                }if(Mathf.DeltaAngle(0, vMount.transform.localEulerAngles.x) < 0)
                 {
                     vMount.transform.localEulerAngles = new Vector3(0,0,0);
                     vMount.transform.Rotate(-(0 * Time.deltaTime), 0,0);
@@ -73,7 +75,7 @@ namespace PrineRen
 
             // At 85 degrees elevation or more, the traverse wheel is ignored and the horizontal
             // joint spring holds the pod.
-            if (vMount.transform.localEulerAngles.x >= 85)
+            if (Mathf.DeltaAngle(0, vMount.transform.localEulerAngles.x) >= 85)
             {
                 hMount.transform.Rotate(0, 0, 0);
                 jointH.useSpring = true;
@@ -92,7 +94,7 @@ namespace PrineRen
 
             }
             // Below 85 degrees the pod traverses freely, with the spring and RotLock both off.
-            if (vMount.transform.localEulerAngles.x < 85)
+            if (Mathf.DeltaAngle(0, vMount.transform.localEulerAngles.x) < 85)
             {
                 jointH.useSpring = false;
                 RotLock.SetActive(false);

@@ -236,7 +236,9 @@ namespace PrineRen
                     fj.connectedAnchor = Vector3.zero;
                     fj.anchor = Vector3.zero;
                 }
-                if (hookObj1.GetComponent<SpringJoint>() == null)
+                // Each hook then gets a second, softer spring to the next hook round. The count
+                // allows for the airframe spring above, so this too runs once per hook.
+                if (hookObj1.GetComponents<SpringJoint>().Length < 2)
                 {
                     SpringJoint fj = hookObj1.AddComponent<SpringJoint>();
                     fj.autoConfigureConnectedAnchor = false;
@@ -248,7 +250,7 @@ namespace PrineRen
                     fj.connectedAnchor = Vector3.zero;
                     fj.anchor = Vector3.zero;
                 }
-                if (hookObj2.GetComponent<SpringJoint>() == null)
+                if (hookObj2.GetComponents<SpringJoint>().Length < 2)
                 {
                     SpringJoint fj = hookObj2.AddComponent<SpringJoint>();
                     fj.autoConfigureConnectedAnchor = false;
@@ -260,7 +262,7 @@ namespace PrineRen
                     fj.connectedAnchor = Vector3.zero;
                     fj.anchor = Vector3.zero;
                 }
-                if (hookObj3.GetComponent<SpringJoint>() == null)
+                if (hookObj3.GetComponents<SpringJoint>().Length < 2)
                 {
                     SpringJoint fj = hookObj3.AddComponent<SpringJoint>();
                     fj.autoConfigureConnectedAnchor = false;
@@ -272,7 +274,7 @@ namespace PrineRen
                     fj.connectedAnchor = Vector3.zero;
                     fj.anchor = Vector3.zero;
                 }
-                if (hookObj4.GetComponent<SpringJoint>() == null)
+                if (hookObj4.GetComponents<SpringJoint>().Length < 2)
                 {
                     SpringJoint fj = hookObj4.AddComponent<SpringJoint>();
                     fj.autoConfigureConnectedAnchor = false;
@@ -745,11 +747,11 @@ namespace PrineRen
 
             float angle = NormalizeAngle(thrGeo.localEulerAngles.z);
 
-            // A slightly negative angle is wrapped back to near 360 before clamping, so −10 reads
-            // as 350, which clamps to 1.
+            // A lever resting slightly below zero reads as 0, the bottom of ApplyCollective's
+            // range, so −10 does not read as full collective.
             if (angle < 0f)
             {
-                angle += 360f;
+                angle = 0f;
             }
 
             return Mathf.Clamp01(angle / 60f);

@@ -91,7 +91,7 @@ namespace PrineRen
 			bool flag6 = !this.battery.m_isLargeAperture && !this.butt1.m_isLargeAperture && !this.butt2.m_isLargeAperture && !this.butt3.m_isLargeAperture && !this.butt4.m_isLargeAperture && !this.butt5.m_isLargeAperture && !this.butt6.m_isLargeAperture;
 			if (flag6)
 			{
-				bool flag7 = !this.StartBut.m_isLargeAperture;
+				bool flag7 = this.StartBut.m_isLargeAperture;
 				if (flag7)
 				{
 					this.csEnd = false;

@@ -169,11 +169,19 @@ namespace PrineRen
 					}
 				}
 			}
-			// MaxAOA is switched on here and is never switched off in this class.
+			else
+			{
+				this.OverG.SetActive(false);
+			}
+			// MaxAOA shows while the angle of attack is at maxAOAvalue or more.
 			bool flag18 = this.AOA.transform.localEulerAngles.x >= this.maxAOAvalue;
 			if (flag18)
 			{
 				this.MaxAOA.SetActive(true);
+			}
+			else
+			{
+				this.MaxAOA.SetActive(false);
 			}
 			bool flag19 = this.throttle.m_hand != null;
 			if (flag19)

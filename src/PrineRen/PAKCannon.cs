@@ -30,7 +30,7 @@ namespace PrineRen
             velLinearWorldR = GM.CurrentMovementManager.Hands[1].Input.VelLinearWorld;//Get Hand Velocity R
 
             // Left
-            if (!Slamed && Vector3.Distance(GM.CurrentMovementManager.Hands[0].PalmTransform.position, slapDir.position) < 0.1f && Vector3.Angle(velLinearWorldL, slapDir.forward) < 50 && velLinearWorldL.magnitude > speedrequired)
+            if (!Slamed && Vector3.Distance(GM.CurrentMovementManager.Hands[0].PalmTransform.position, slapDir.position) < slapRange && Vector3.Angle(velLinearWorldL, slapDir.forward) < 50 && velLinearWorldL.magnitude > speedrequired)
             {
                 // The slap sound plays even when the chamber is empty or spent.
                 SM.PlayCoreSound(FVRPooledAudioType.VaultFiringSupersonic, slap, assistGeo.transform.position);
@@ -47,7 +47,7 @@ namespace PrineRen
             }
 
             // right
-            if (!Slamed && Vector3.Distance(GM.CurrentMovementManager.Hands[1].PalmTransform.position, slapDir.position) < 0.1f && Vector3.Angle(velLinearWorldR, slapDir.forward) < 50 && velLinearWorldR.magnitude > speedrequired)
+            if (!Slamed && Vector3.Distance(GM.CurrentMovementManager.Hands[1].PalmTransform.position, slapDir.position) < slapRange && Vector3.Angle(velLinearWorldR, slapDir.forward) < 50 && velLinearWorldR.magnitude > speedrequired)
             {
                 SM.PlayCoreSound(FVRPooledAudioType.VaultFiringSupersonic,slap, assistGeo.transform.position);
                 if (gun.Chamber.IsFull && !gun.Chamber.IsSpent)

@@ -231,7 +231,7 @@ namespace PrineRen
             }
 			if (ROT.angularVelocity.y >= 250)
 			{
-				VOL = (ROT.angularVelocity.y - 250) / 1000;
+				VOL = Mathf.Min((ROT.angularVelocity.y - 250) / 1000, 1);
 			}
 			if (ROT.angularVelocity.y < 250)
 			{
@@ -245,10 +245,11 @@ namespace PrineRen
 				PITCH = 1;
 			}
 			// Pitch uses the same 250 offset but only from 500 upward, so it jumps from its floor
-			// to 0.25 at exactly 500: (500 - 250) / 1000.
+			// to 0.25 at exactly 500: (500 - 250) / 1000. Volume and pitch both top out at 1
+			// from 1250.
 			if (ROT.angularVelocity.y >= 500)
 			{
-				PITCH = (ROT.angularVelocity.y - 250) / 1000;
+				PITCH = Mathf.Min((ROT.angularVelocity.y - 250) / 1000, 1);
 			}
 			if (ROT.angularVelocity.y < 500)
 			{

@@ -114,6 +114,14 @@ namespace UnityEngine
             return null;
         }
 
+        public T[] GetComponents<T>() where T : class
+        {
+            List<T> found = new List<T>();
+            foreach (Component component in components)
+                if (!component.destroyed && component is T) found.Add(component as T);
+            return found.ToArray();
+        }
+
         public T GetComponentInParent<T>() where T : class
         {
             for (Transform t = ownTransform; t != null; t = t.parent)
