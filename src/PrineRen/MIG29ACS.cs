@@ -40,8 +40,8 @@ namespace PrineRen
 		{
 			// Flight controls, HUD and lights stay off until the engines have spooled up in
 			// FixedUpdate.
-			this.throttlecol.enabled = (false);
-			this.stickcol.enabled = (false);
+			this.throttlecol.enabled = false;
+			this.stickcol.enabled = false;
 			this.HUD.SetActive(false);
 			this.lightL.SetActive(false);
 			this.lightR.SetActive(false);
@@ -50,58 +50,49 @@ namespace PrineRen
 		{
 			// Once the start button is rotated fully (89 degrees or more), it latches on and is
 			// never cleared here.
-			bool flag = this.StartBut.Flipsight.transform.localEulerAngles.x >= 89f;
-			if (flag)
+			if (this.StartBut.Flipsight.transform.localEulerAngles.x >= 89f)
 			{
-				this.StartBut.m_isLargeAperture = (true);
+				this.StartBut.m_isLargeAperture = true;
 			}
 			// While the lever is not latched, pulling it past 45 degrees resets every panel switch
 			// to off.
-			bool flag2 = !this.lever.m_isLargeAperture;
-			if (flag2)
+			if (!this.lever.m_isLargeAperture)
 			{
-				bool flag3 = this.lever.Flipsight.transform.localEulerAngles.x >= 45f;
-				if (flag3)
+				if (this.lever.Flipsight.transform.localEulerAngles.x >= 45f)
 				{
-					this.butt1.m_isLargeAperture = (false);
-					this.butt2.m_isLargeAperture = (false);
-					this.butt3.m_isLargeAperture = (false);
-					this.butt4.m_isLargeAperture = (false);
-					this.butt5.m_isLargeAperture = (false);
-					this.butt6.m_isLargeAperture = (false);
-					this.battery.m_isLargeAperture = (false);
+					this.butt1.m_isLargeAperture = false;
+					this.butt2.m_isLargeAperture = false;
+					this.butt3.m_isLargeAperture = false;
+					this.butt4.m_isLargeAperture = false;
+					this.butt5.m_isLargeAperture = false;
+					this.butt6.m_isLargeAperture = false;
+					this.battery.m_isLargeAperture = false;
 				}
 			}
-			bool flag4 = this.lever.Flipsight.transform.localEulerAngles.x >= 89f;
-			if (flag4)
+			if (this.lever.Flipsight.transform.localEulerAngles.x >= 89f)
 			{
-				this.lever.m_isLargeAperture = (true);
+				this.lever.m_isLargeAperture = true;
 			}
 			// Gauge needles sweep 250 degrees as engine volume falls: volume 1 gives 0, volume 0.5
 			// gives 125, volume 0 gives 250.
 			this.LG.transform.localEulerAngles = new Vector3(0f, 0f, 250f * (1f - this.engineloopL.volume));
 			this.RG.transform.localEulerAngles = new Vector3(0f, 0f, 250f * (1f - this.engineloopR.volume));
-			bool flag5 = this.battery.m_isLargeAperture || this.butt1.m_isLargeAperture || this.butt2.m_isLargeAperture || this.butt3.m_isLargeAperture || this.butt4.m_isLargeAperture || this.butt5.m_isLargeAperture || this.butt6.m_isLargeAperture;
-			if (flag5)
+			if (this.battery.m_isLargeAperture || this.butt1.m_isLargeAperture || this.butt2.m_isLargeAperture || this.butt3.m_isLargeAperture || this.butt4.m_isLargeAperture || this.butt5.m_isLargeAperture || this.butt6.m_isLargeAperture)
 			{
 				this.csEnd = true;
 			}
 			// csEnd clears only when every switch is off and the start button is latched, so one
 			// switch left on keeps the engines winding down.
-			bool flag6 = !this.battery.m_isLargeAperture && !this.butt1.m_isLargeAperture && !this.butt2.m_isLargeAperture && !this.butt3.m_isLargeAperture && !this.butt4.m_isLargeAperture && !this.butt5.m_isLargeAperture && !this.butt6.m_isLargeAperture;
-			if (flag6)
+			if (!this.battery.m_isLargeAperture && !this.butt1.m_isLargeAperture && !this.butt2.m_isLargeAperture && !this.butt3.m_isLargeAperture && !this.butt4.m_isLargeAperture && !this.butt5.m_isLargeAperture && !this.butt6.m_isLargeAperture)
 			{
-				bool flag7 = this.StartBut.m_isLargeAperture;
-				if (flag7)
+				if (this.StartBut.m_isLargeAperture)
 				{
 					this.csEnd = false;
 				}
 			}
-			bool flag8 = !this.csEnd;
-			if (flag8)
+			if (!this.csEnd)
 			{
-				bool flag9 = !this.islefton;
-				if (flag9)
+				if (!this.islefton)
 				{
 					// SmoothDamp with a 10 second smoothing time, so spool-up takes many seconds;
 					// the ref fields carry velocity between frames and are shared with the
@@ -111,27 +102,23 @@ namespace PrineRen
 				}
 				// The right engine starts only after the left passes 0.9 volume, and isrighton
 				// then stays true until shutdown.
-				bool flag10 = this.engineloopL.volume > 0.9f;
-				if (flag10)
+				if (this.engineloopL.volume > 0.9f)
 				{
 					this.HUD.SetActive(true);
 					this.lightL.SetActive(true);
 					this.lightR.SetActive(true);
-					bool flag11 = !this.isrighton;
-					if (flag11)
+					if (!this.isrighton)
 					{
 						this.isrighton = true;
 					}
 				}
-				bool flag12 = this.isrighton;
-				if (flag12)
+				if (this.isrighton)
 				{
 					this.engineloopR.pitch = Mathf.SmoothDamp(this.engineloopR.pitch, 1f, ref this.enginelooprefR, 10f);
 					this.engineloopR.volume = Mathf.SmoothDamp(this.engineloopR.volume, 1f, ref this.enginelooprefvolR, 10f);
 				}
 			}
-			bool flag13 = this.csEnd;
-			if (flag13)
+			if (this.csEnd)
 			{
 				this.islefton = false;
 				this.isrighton = false;
@@ -142,22 +129,19 @@ namespace PrineRen
 				this.engineloopR.volume = Mathf.SmoothDamp(this.engineloopR.volume, 0f, ref this.enginelooprefvolR, 10f);
 			}
 			// Both engines must pass 0.9 before the throttle and stick can be grabbed.
-			bool flag14 = this.engineloopL.volume > 0.9f && this.engineloopR.volume > 0.9f;
-			if (flag14)
+			if (this.engineloopL.volume > 0.9f && this.engineloopR.volume > 0.9f)
 			{
-				this.throttlecol.enabled = (true);
-				this.stickcol.enabled = (true);
+				this.throttlecol.enabled = true;
+				this.stickcol.enabled = true;
 			}
 			// Below 0.9 on the right engine the throttle is disabled and snapped back to idle.
-			bool flag15 = this.engineloopR.volume < 0.9f;
-			if (flag15)
+			if (this.engineloopR.volume < 0.9f)
 			{
-				this.throttlecol.enabled = (false);
-				this.stickcol.enabled = (false);
+				this.throttlecol.enabled = false;
+				this.stickcol.enabled = false;
 				this.throttle.transform.localEulerAngles = new Vector3(0f, 0f, 0f);
 			}
-			bool flag16 = this.engineloopL.volume < 0.9f;
-			if (flag16)
+			if (this.engineloopL.volume < 0.9f)
 			{
 				this.HUD.SetActive(false);
 				this.lightL.SetActive(false);
