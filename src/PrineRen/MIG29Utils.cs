@@ -56,39 +56,33 @@ namespace PrineRen
 			// Frame counter advancing 100 per second and wrapping after maxnum; Y needs at least
 			// maxnum+1 entries, since num can reach maxnum before it wraps.
 			this.num += 100f * Time.deltaTime;
-			bool flag = this.num > (float)this.maxnum;
-			if (flag)
+			if (this.num > this.maxnum)
 			{
 				this.num = 0f;
 			}
 			this.cloud.mainTextureOffset = new Vector2(0f, this.Y[(int)this.num]);
-			bool flag2 = this.AltWarnSystem.airspeed.transform.localEulerAngles.y >= 100f && this.StickX.transform.localEulerAngles.x >= 25f;
-			if (flag2)
+			if (this.AltWarnSystem.airspeed.transform.localEulerAngles.y >= 100f && this.StickX.transform.localEulerAngles.x >= 25f)
 			{
 				// Vapour fades in at 5% per frame once speed is 100 or more and the stick is
 				// pulled 25 degrees or more, and fades out otherwise.
 				this.cl = Mathf.Lerp(this.cl, 1f, 0.05f);
 			}
-			bool flag3 = this.AltWarnSystem.airspeed.transform.localEulerAngles.y < 100f || this.StickX.transform.localEulerAngles.x < 25f;
-			if (flag3)
+			if (this.AltWarnSystem.airspeed.transform.localEulerAngles.y < 100f || this.StickX.transform.localEulerAngles.x < 25f)
 			{
 				this.cl = Mathf.Lerp(this.cl, 0f, 0.05f);
 			}
 			// Warnings have a priority: AltWarn yields to CheckGear, OverG, MinSpeed and MaxAOA;
 			// CheckGear yields to the last three, MinSpeed to OverG and MaxAOA, and OverG to
 			// MaxAOA.
-			bool flag4 = this.AltWarnSystem.gear.transform.localEulerAngles.x <= 45f;
-			if (flag4)
+			if (this.AltWarnSystem.gear.transform.localEulerAngles.x <= 45f)
 			{
-				bool flag5 = !this.CheckGear.activeInHierarchy && !this.OverG.activeInHierarchy && !this.MinSpeed.activeInHierarchy && !this.MaxAOA.activeInHierarchy;
-				if (flag5)
+				if (!this.CheckGear.activeInHierarchy && !this.OverG.activeInHierarchy && !this.MinSpeed.activeInHierarchy && !this.MaxAOA.activeInHierarchy)
 				{
 					this.AltWarn.SetActive(true);
 				}
 				else
 				{
-					bool flag6 = this.CheckGear.activeInHierarchy || this.OverG.activeInHierarchy || this.MinSpeed.activeInHierarchy || this.MaxAOA.activeInHierarchy;
-					if (flag6)
+					if (this.CheckGear.activeInHierarchy || this.OverG.activeInHierarchy || this.MinSpeed.activeInHierarchy || this.MaxAOA.activeInHierarchy)
 					{
 						this.AltWarn.SetActive(false);
 					}
@@ -96,48 +90,40 @@ namespace PrineRen
 			}
 			else
 			{
-				bool flag7 = this.AltWarnSystem.gear.transform.localEulerAngles.x > 45f;
-				if (flag7)
+				if (this.AltWarnSystem.gear.transform.localEulerAngles.x > 45f)
 				{
 					this.AltWarn.SetActive(false);
 				}
 			}
 			// CheckGear fires with the gear lever past 20 degrees, speed at 120 or more, and the
 			// gear angle at 45 or below.
-			bool flag8 = this.gearlever.transform.localEulerAngles.x > 20f && this.AltWarnSystem.airspeed.transform.localEulerAngles.y >= 120f && this.AltWarnSystem.gear.transform.localEulerAngles.x <= 45f;
-			if (flag8)
+			if (this.gearlever.transform.localEulerAngles.x > 20f && this.AltWarnSystem.airspeed.transform.localEulerAngles.y >= 120f && this.AltWarnSystem.gear.transform.localEulerAngles.x <= 45f)
 			{
-				bool flag9 = !this.OverG.activeInHierarchy && !this.MinSpeed.activeInHierarchy && !this.MaxAOA.activeInHierarchy;
-				if (flag9)
+				if (!this.OverG.activeInHierarchy && !this.MinSpeed.activeInHierarchy && !this.MaxAOA.activeInHierarchy)
 				{
 					this.CheckGear.SetActive(true);
 				}
 				else
 				{
-					bool flag10 = this.OverG.activeInHierarchy || this.MinSpeed.activeInHierarchy || this.MaxAOA.activeInHierarchy;
-					if (flag10)
+					if (this.OverG.activeInHierarchy || this.MinSpeed.activeInHierarchy || this.MaxAOA.activeInHierarchy)
 					{
 						this.CheckGear.SetActive(false);
 					}
 				}
 			}
-			bool flag11 = this.gearlever.transform.localEulerAngles.x < 20f || this.AltWarnSystem.airspeed.transform.localEulerAngles.y < 120f || this.AltWarnSystem.gear.transform.localEulerAngles.x > 45f;
-			if (flag11)
+			if (this.gearlever.transform.localEulerAngles.x < 20f || this.AltWarnSystem.airspeed.transform.localEulerAngles.y < 120f || this.AltWarnSystem.gear.transform.localEulerAngles.x > 45f)
 			{
 				this.CheckGear.SetActive(false);
 			}
-			bool flag12 = this.AltWarnSystem.airspeed.transform.localEulerAngles.y < 120f && this.AltWarnSystem.gear.transform.localEulerAngles.x > 45f;
-			if (flag12)
+			if (this.AltWarnSystem.airspeed.transform.localEulerAngles.y < 120f && this.AltWarnSystem.gear.transform.localEulerAngles.x > 45f)
 			{
-				bool flag13 = !this.OverG.activeInHierarchy && !this.MaxAOA.activeInHierarchy;
-				if (flag13)
+				if (!this.OverG.activeInHierarchy && !this.MaxAOA.activeInHierarchy)
 				{
 					this.MinSpeed.SetActive(true);
 				}
 				else
 				{
-					bool flag14 = this.OverG.activeInHierarchy || this.MaxAOA.activeInHierarchy;
-					if (flag14)
+					if (this.OverG.activeInHierarchy || this.MaxAOA.activeInHierarchy)
 					{
 						this.MinSpeed.SetActive(false);
 					}
@@ -145,25 +131,21 @@ namespace PrineRen
 			}
 			else
 			{
-				bool flag15 = this.AltWarnSystem.airspeed.transform.localEulerAngles.y >= 120f || this.AltWarnSystem.gear.transform.localEulerAngles.x <= 45f;
-				if (flag15)
+				if (this.AltWarnSystem.airspeed.transform.localEulerAngles.y >= 120f || this.AltWarnSystem.gear.transform.localEulerAngles.x <= 45f)
 				{
 					this.MinSpeed.SetActive(false);
 				}
 			}
 			// OverG triggers at half of maxAOAvalue, but only from speed 120 upward.
-			bool flag16 = this.AOA.transform.localEulerAngles.x >= 0.5f * this.maxAOAvalue && this.AltWarnSystem.airspeed.transform.localEulerAngles.y >= 120f;
-			if (flag16)
+			if (this.AOA.transform.localEulerAngles.x >= 0.5f * this.maxAOAvalue && this.AltWarnSystem.airspeed.transform.localEulerAngles.y >= 120f)
 			{
-				bool flag17 = !this.MaxAOA.activeInHierarchy;
-				if (flag17)
+				if (!this.MaxAOA.activeInHierarchy)
 				{
 					this.OverG.SetActive(true);
 				}
 				else
 				{
-					bool activeInHierarchy = this.MaxAOA.activeInHierarchy;
-					if (activeInHierarchy)
+					if (this.MaxAOA.activeInHierarchy)
 					{
 						this.OverG.SetActive(false);
 					}
@@ -174,8 +156,7 @@ namespace PrineRen
 				this.OverG.SetActive(false);
 			}
 			// MaxAOA shows while the angle of attack is at maxAOAvalue or more.
-			bool flag18 = this.AOA.transform.localEulerAngles.x >= this.maxAOAvalue;
-			if (flag18)
+			if (this.AOA.transform.localEulerAngles.x >= this.maxAOAvalue)
 			{
 				this.MaxAOA.SetActive(true);
 			}
@@ -183,25 +164,21 @@ namespace PrineRen
 			{
 				this.MaxAOA.SetActive(false);
 			}
-			bool flag19 = this.throttle.m_hand != null;
-			if (flag19)
+			if (this.throttle.m_hand != null)
 			{
 				// The throttle touchpad steers: beyond plus or minus 0.5 picks a side, the middle
 				// band or a released throttle centres the wheel.
-				bool flag20 = this.throttle.m_hand.Input.TouchpadAxes.x > 0.5f;
-				if (flag20)
+				if (this.throttle.m_hand.Input.TouchpadAxes.x > 0.5f)
 				{
 					this.Left = false;
 					this.Right = true;
 				}
-				bool flag21 = this.throttle.m_hand.Input.TouchpadAxes.x < -0.5f;
-				if (flag21)
+				if (this.throttle.m_hand.Input.TouchpadAxes.x < -0.5f)
 				{
 					this.Left = true;
 					this.Right = false;
 				}
-				bool flag22 = this.throttle.m_hand.Input.TouchpadAxes.x >= -0.5f && this.throttle.m_hand.Input.TouchpadAxes.x <= 0.5f;
-				if (flag22)
+				if (this.throttle.m_hand.Input.TouchpadAxes.x >= -0.5f && this.throttle.m_hand.Input.TouchpadAxes.x <= 0.5f)
 				{
 					this.Left = false;
 					this.Right = false;
@@ -209,8 +186,7 @@ namespace PrineRen
 			}
 			else
 			{
-				bool flag23 = this.throttle.m_hand == null;
-				if (flag23)
+				if (this.throttle.m_hand == null)
 				{
 					this.Left = false;
 					this.Right = false;
@@ -222,30 +198,25 @@ namespace PrineRen
 			this.rudL.transform.localEulerAngles = new Vector3(-(this.wM.steerAngle + this.maxangle), 0f, 0f);
 			this.rudR.transform.localEulerAngles = new Vector3(-(this.wM.steerAngle + this.maxangle), 0f, 0f);
 			this.frontgear.transform.localEulerAngles = new Vector3(0f, 0f, this.wM.steerAngle + this.maxangle);
-			bool flag24 = this.Left && !this.Right;
-			if (flag24)
+			if (this.Left && !this.Right)
 			{
 				// Steering moves 25 degrees per second, returns to centre with SmoothDamp over
 				// about 1 second, and is then clamped to plus or minus maxangle.
 				this.wM.steerAngle -= 25f * Time.deltaTime;
 			}
-			bool flag25 = !this.Left && this.Right;
-			if (flag25)
+			if (!this.Left && this.Right)
 			{
 				this.wM.steerAngle += 25f * Time.deltaTime;
 			}
-			bool flag26 = !this.Left && !this.Right;
-			if (flag26)
+			if (!this.Left && !this.Right)
 			{
 				this.wM.steerAngle = Mathf.SmoothDamp(this.wM.steerAngle, 0f, ref this.currentvel, 1f);
 			}
-			bool flag27 = this.wM.steerAngle > this.maxangle;
-			if (flag27)
+			if (this.wM.steerAngle > this.maxangle)
 			{
 				this.wM.steerAngle = this.maxangle;
 			}
-			bool flag28 = this.wM.steerAngle < -this.maxangle;
-			if (flag28)
+			if (this.wM.steerAngle < -this.maxangle)
 			{
 				this.wM.steerAngle = -this.maxangle;
 			}
