@@ -58,8 +58,7 @@ namespace PrineRen
 			{
 				safetyAngle -= 360f;
 			}
-			bool flag = !(safetyAngle >= 23f && safetyAngle <= 27f);
-			if (flag)
+			if (!(safetyAngle >= 23f && safetyAngle <= 27f))
 			{
 				this.HMD.SetActive(false);
 				this.m_targetEntity = null;
@@ -81,20 +80,17 @@ namespace PrineRen
 					float distance = Vector3.Distance(hits[i].transform.position, position);
 					// Hits closer than minSearchDistance are skipped, and so is any hit no nearer
 					// than the current best, which leaves the nearest valid entity.
-					bool flag2 = distance < this.minSearchDistance || distance >= closestDistance;
-					if (!flag2)
+					if (distance >= this.minSearchDistance && distance < closestDistance)
 					{
 						AIEntity candidate = this.ResolveAIEntity(hits[i]);
-						bool flag3 = candidate == null;
-						if (!flag3)
+						if (candidate != null)
 						{
 							closestEntity = candidate;
 							closestDistance = distance;
 						}
 					}
 				}
-				bool flag4 = closestEntity != null;
-				if (flag4)
+				if (closestEntity != null)
 				{
 					this.m_lockingEntity = closestEntity;
 					this.lostTimer = 0f;
@@ -104,20 +100,17 @@ namespace PrineRen
 					// A lock survives lockGraceTime seconds without hits, so a target missed for
 					// one frame does not reset the countdown.
 					this.lostTimer += Time.fixedDeltaTime;
-					bool flag5 = this.lostTimer >= this.lockGraceTime;
-					if (flag5)
+					if (this.lostTimer >= this.lockGraceTime)
 					{
 						this.m_lockingEntity = null;
 					}
 				}
-				bool flag6 = this.m_lockingEntity != null && this.m_targetEntity == null;
-				if (flag6)
+				if (this.m_lockingEntity != null && this.m_targetEntity == null)
 				{
 					// The countdown keeps running while the lock holds; a fresh lock never refills
 					// it, and it resets to 3 only after both entities are cleared.
 					this.cd -= Time.fixedDeltaTime;
-					bool flag7 = this.cd <= 0f;
-					if (flag7)
+					if (this.cd <= 0f)
 					{
 						this.cd = 0f;
 						this.m_targetEntity = this.m_lockingEntity;
@@ -125,21 +118,18 @@ namespace PrineRen
 				}
 				else
 				{
-					bool flag8 = this.m_lockingEntity == null && this.m_targetEntity == null;
-					if (flag8)
+					if (this.m_lockingEntity == null && this.m_targetEntity == null)
 					{
 						this.cd = 3f;
 					}
 				}
-				bool flag9 = this.m_targetEntity != null;
-				if (flag9)
+				if (this.m_targetEntity != null)
 				{
 					Vector3 toTarget = this.m_targetEntity.transform.position - position;
 					float offAxisAngle = Vector3.Angle(toTarget, forward);
 					// A lock is broken once the target is maxOffAxisAngle or more off the aim
 					// direction.
-					bool flag10 = offAxisAngle >= this.maxOffAxisAngle;
-					if (flag10)
+					if (offAxisAngle >= this.maxOffAxisAngle)
 					{
 						this.m_targetEntity = null;
 						this.m_lockingEntity = null;
@@ -153,32 +143,26 @@ namespace PrineRen
 		}
 		private void UpdateAudio()
 		{
-			bool flag = this.m_targetEntity != null;
-			if (flag)
+			if (this.m_targetEntity != null)
 			{
-				bool flag2 = this.AudSource_SearchSound != null && this.AudSource_SearchSound.isPlaying;
-				if (flag2)
+				if (this.AudSource_SearchSound != null && this.AudSource_SearchSound.isPlaying)
 				{
 					this.AudSource_SearchSound.Stop();
 				}
-				bool flag3 = this.AudSource_TargetSound != null && !this.AudSource_TargetSound.isPlaying;
-				if (flag3)
+				if (this.AudSource_TargetSound != null && !this.AudSource_TargetSound.isPlaying)
 				{
 					this.AudSource_TargetSound.Play();
 				}
 			}
 			else
 			{
-				bool flag4 = this.m_lockingEntity != null;
-				if (flag4)
+				if (this.m_lockingEntity != null)
 				{
-					bool flag5 = this.AudSource_TargetSound != null && this.AudSource_TargetSound.isPlaying;
-					if (flag5)
+					if (this.AudSource_TargetSound != null && this.AudSource_TargetSound.isPlaying)
 					{
 						this.AudSource_TargetSound.Stop();
 					}
-					bool flag6 = this.AudSource_SearchSound != null && !this.AudSource_SearchSound.isPlaying;
-					if (flag6)
+					if (this.AudSource_SearchSound != null && !this.AudSource_SearchSound.isPlaying)
 					{
 						this.AudSource_SearchSound.Play();
 					}
@@ -191,13 +175,11 @@ namespace PrineRen
 		}
 		private void StopAllAudio()
 		{
-			bool flag = this.AudSource_SearchSound != null && this.AudSource_SearchSound.isPlaying;
-			if (flag)
+			if (this.AudSource_SearchSound != null && this.AudSource_SearchSound.isPlaying)
 			{
 				this.AudSource_SearchSound.Stop();
 			}
-			bool flag2 = this.AudSource_TargetSound != null && this.AudSource_TargetSound.isPlaying;
-			if (flag2)
+			if (this.AudSource_TargetSound != null && this.AudSource_TargetSound.isPlaying)
 			{
 				this.AudSource_TargetSound.Stop();
 			}
@@ -213,17 +195,15 @@ namespace PrineRen
 		private AIEntity ResolveAIEntity(Collider col)
 		{
 			AIEntity component = col.GetComponent<AIEntity>();
-			bool flag = component != null;
 			AIEntity result;
-			if (flag)
+			if (component != null)
 			{
 				result = component;
 			}
 			else
 			{
 				component = col.GetComponentInParent<AIEntity>();
-				bool flag2 = component != null;
-				if (flag2)
+				if (component != null)
 				{
 					result = component;
 				}
@@ -236,59 +216,50 @@ namespace PrineRen
 		}
 		private void TryFire()
 		{
-			bool flag = this.m_targetEntity == null;
-			if (!flag)
+			if (this.m_targetEntity != null)
 			{
 				FVRViveHand hand = null;
 				// The trigger is read from the hand on the stick first, and otherwise from the
 				// hand on the receiver.
-				bool flag2 = this.Stick != null && this.Stick.m_isHeld && this.Stick.m_hand != null;
-				if (flag2)
+				if (this.Stick != null && this.Stick.m_isHeld && this.Stick.m_hand != null)
 				{
 					hand = this.Stick.m_hand;
 				}
 				else
 				{
-					bool flag3 = this.OBR != null && ((FVRInteractiveObject)this.OBR).m_hand != null;
-					if (flag3)
+					if (this.OBR != null && this.OBR.m_hand != null)
 					{
-						hand = ((FVRInteractiveObject)this.OBR).m_hand;
+						hand = this.OBR.m_hand;
 					}
 				}
-				bool flag4 = hand == null;
-				if (!flag4)
+				if (hand != null)
 				{
-					bool flag5 = hand.Input.TriggerFloat <= this.fireTriggerThreshold;
-					if (!flag5)
+					if (hand.Input.TriggerFloat > this.fireTriggerThreshold)
 					{
 						Transform pylon = null;
 						GameObject pylonGeo = null;
-						bool flag6 = this.num == 1;
-						if (flag6)
+						if (this.num == 1)
 						{
 							pylon = this.Pylon1;
 							pylonGeo = this.Pylon1Geo;
 						}
 						else
 						{
-							bool flag7 = this.num == 2;
-							if (flag7)
+							if (this.num == 2)
 							{
 								pylon = this.Pylon2;
 								pylonGeo = this.Pylon2Geo;
 							}
 							else
 							{
-								bool flag8 = this.num == 3;
-								if (flag8)
+								if (this.num == 3)
 								{
 									pylon = this.Pylon3;
 									pylonGeo = this.Pylon3Geo;
 								}
 								else
 								{
-									bool flag9 = this.num == 4;
-									if (flag9)
+									if (this.num == 4)
 									{
 										pylon = this.Pylon4;
 										pylonGeo = this.Pylon4Geo;
@@ -297,14 +268,12 @@ namespace PrineRen
 							}
 						}
 						// Once num goes past 4, no pylon matches and nothing more is fired.
-						bool flag10 = pylon == null || pylonGeo == null;
-						if (!flag10)
+						if (pylon != null && pylonGeo != null)
 						{
-							GameObject missileObject = UnityEngine.Object.Instantiate<GameObject>(this.missile, pylon.position, pylon.rotation);
+							GameObject missileObject = Instantiate(this.missile, pylon.position, pylon.rotation);
 							pylonGeo.SetActive(false);
 							StingerMissile stinger = missileObject.GetComponent<StingerMissile>();
-							bool flag11 = stinger != null;
-							if (flag11)
+							if (stinger != null)
 							{
 								stinger.Fire(this.m_targetEntity);
 							}
