@@ -151,43 +151,43 @@ namespace PrineRen
 			{
 				if (!cheat.m_isLargeAperture)
 				{
-					if (!(!Batt1.m_isLargeAperture)) { Batt1.m_isLargeAperture = false; }
+					if (Batt1.m_isLargeAperture) { Batt1.m_isLargeAperture = false; }
 					if (!Batt1.m_isLargeAperture)
 					{
-						if (!(!Batt2.m_isLargeAperture)) { Batt2.m_isLargeAperture = false; }
+						if (Batt2.m_isLargeAperture) { Batt2.m_isLargeAperture = false; }
 						if (!Batt2.m_isLargeAperture)
 						{
-							if (!(!Rect1.m_isLargeAperture)) { Rect1.m_isLargeAperture = false; }
+							if (Rect1.m_isLargeAperture) { Rect1.m_isLargeAperture = false; }
 							if (!Rect1.m_isLargeAperture)
 							{
-								if (!(!Rect2.m_isLargeAperture)) { Rect2.m_isLargeAperture = false; }
+								if (Rect2.m_isLargeAperture) { Rect2.m_isLargeAperture = false; }
 								if (!Rect2.m_isLargeAperture)
 								{
-									if (!(!Rect3.m_isLargeAperture)) { Rect3.m_isLargeAperture = false; }
+									if (Rect3.m_isLargeAperture) { Rect3.m_isLargeAperture = false; }
 									if (!Rect3.m_isLargeAperture)
 									{
-										if (!(!Gen1.m_isLargeAperture)) { Gen1.m_isLargeAperture = false; }
+										if (Gen1.m_isLargeAperture) { Gen1.m_isLargeAperture = false; }
 										if (!Gen1.m_isLargeAperture)
 										{
-											if (!(!Gen2.m_isLargeAperture)) { Gen2.m_isLargeAperture = false; }
+											if (Gen2.m_isLargeAperture) { Gen2.m_isLargeAperture = false; }
 											if (!Gen2.m_isLargeAperture)
 											{
-												if (!(!ButtLev1.m_isLargeAperture)) { ButtLev1.m_isLargeAperture = false; }
-												if (!(!ButtLev2.m_isLargeAperture)) { ButtLev2.m_isLargeAperture = false; }
-												if (!(!ButtLev3.m_isLargeAperture)) { ButtLev3.m_isLargeAperture = false; }
-												if (!(!ButtLev4.m_isLargeAperture)) { ButtLev4.m_isLargeAperture = false; }
-												if (!(!ButtLev5.m_isLargeAperture)) { ButtLev5.m_isLargeAperture = false; }
-												if (!(!ButtLev6.m_isLargeAperture)) { ButtLev6.m_isLargeAperture = false; }
+												if (ButtLev1.m_isLargeAperture) { ButtLev1.m_isLargeAperture = false; }
+												if (ButtLev2.m_isLargeAperture) { ButtLev2.m_isLargeAperture = false; }
+												if (ButtLev3.m_isLargeAperture) { ButtLev3.m_isLargeAperture = false; }
+												if (ButtLev4.m_isLargeAperture) { ButtLev4.m_isLargeAperture = false; }
+												if (ButtLev5.m_isLargeAperture) { ButtLev5.m_isLargeAperture = false; }
+												if (ButtLev6.m_isLargeAperture) { ButtLev6.m_isLargeAperture = false; }
 
-												if (!(!OilPumpCov1.m_isLargeAperture)) { OilPumpCov1.m_isLargeAperture = false; }
-												if (!(!OilPumpCov2.m_isLargeAperture)) { OilPumpCov2.m_isLargeAperture = false; }
+												if (OilPumpCov1.m_isLargeAperture) { OilPumpCov1.m_isLargeAperture = false; }
+												if (OilPumpCov2.m_isLargeAperture) { OilPumpCov2.m_isLargeAperture = false; }
 												if (!OilPumpCov1.m_isLargeAperture)
                                                 {
-													if (!(!OilPump1.m_isLargeAperture)) { OilPump1.m_isLargeAperture = false; }
+													if (OilPump1.m_isLargeAperture) { OilPump1.m_isLargeAperture = false; }
 												}
 												if (!OilPumpCov2.m_isLargeAperture)
 												{
-													if (!(!OilPump2.m_isLargeAperture)) { OilPump2.m_isLargeAperture = false; }
+													if (OilPump2.m_isLargeAperture) { OilPump2.m_isLargeAperture = false; }
 												}
 											}
 										}
@@ -202,13 +202,13 @@ namespace PrineRen
 					// nested chain above has run.
 					if (!Butt01.m_isLargeAperture && !Butt11.m_isLargeAperture && !Butt21.m_isLargeAperture && !Butt31.m_isLargeAperture && !Butt41.m_isLargeAperture && !Butt51.m_isLargeAperture && !OilPump1.m_isLargeAperture && !OilPump2.m_isLargeAperture)
 					{
-						if (!(!APU.m_isLargeAperture)) { APU.m_isLargeAperture = false; }
+						if (APU.m_isLargeAperture) { APU.m_isLargeAperture = false; }
 						if (!APU.m_isLargeAperture)
 						{
-							if (!(!Engine.m_isLargeAperture)) { Engine.m_isLargeAperture = false; }
+							if (Engine.m_isLargeAperture) { Engine.m_isLargeAperture = false; }
 							if (!Engine.m_isLargeAperture)
 							{
-								if (!(!EngineLever.m_isLargeAperture)) { EngineLever.m_isLargeAperture = false; }
+								if (EngineLever.m_isLargeAperture) { EngineLever.m_isLargeAperture = false; }
 								if (!EngineLever.m_isLargeAperture)
 								{
 									// Setting the skip switch back to true stops the whole
@@ -496,83 +496,83 @@ namespace PrineRen
 				// up by itself once its flip part passes 55 degrees on x.
 				if (!ButtLev1.m_isLargeAperture)
 				{
-					if (!(!Butt01.m_isLargeAperture)) { Butt01.m_isLargeAperture = false; }
-					if (!(!Butt02.m_isLargeAperture)) { Butt02.m_isLargeAperture = false; }
-					if (!(!Butt03.m_isLargeAperture)) { Butt03.m_isLargeAperture = false; }
-					if (!(!Butt04.m_isLargeAperture)) { Butt04.m_isLargeAperture = false; }
-					if (!(!Butt05.m_isLargeAperture)) { Butt05.m_isLargeAperture = false; }
-					if (!(!Butt06.m_isLargeAperture)) { Butt06.m_isLargeAperture = false; }
-					if (!(!Butt07.m_isLargeAperture)) { Butt07.m_isLargeAperture = false; }
-					if (!(!Butt08.m_isLargeAperture)) { Butt08.m_isLargeAperture = false; }
-					if (!(!Butt09.m_isLargeAperture)) { Butt09.m_isLargeAperture = false; }
+					if (Butt01.m_isLargeAperture) { Butt01.m_isLargeAperture = false; }
+					if (Butt02.m_isLargeAperture) { Butt02.m_isLargeAperture = false; }
+					if (Butt03.m_isLargeAperture) { Butt03.m_isLargeAperture = false; }
+					if (Butt04.m_isLargeAperture) { Butt04.m_isLargeAperture = false; }
+					if (Butt05.m_isLargeAperture) { Butt05.m_isLargeAperture = false; }
+					if (Butt06.m_isLargeAperture) { Butt06.m_isLargeAperture = false; }
+					if (Butt07.m_isLargeAperture) { Butt07.m_isLargeAperture = false; }
+					if (Butt08.m_isLargeAperture) { Butt08.m_isLargeAperture = false; }
+					if (Butt09.m_isLargeAperture) { Butt09.m_isLargeAperture = false; }
 					if (ButtLev1.Flipsight.transform.localEulerAngles.x > 55) { ButtLev1.m_isLargeAperture = true; }
 				}
 				if (!ButtLev2.m_isLargeAperture)
 				{
-					if (!(!Butt11.m_isLargeAperture)) { Butt11.m_isLargeAperture = false; }
-					if (!(!Butt12.m_isLargeAperture)) { Butt12.m_isLargeAperture = false; }
-					if (!(!Butt13.m_isLargeAperture)) { Butt13.m_isLargeAperture = false; }
-					if (!(!Butt14.m_isLargeAperture)) { Butt14.m_isLargeAperture = false; }
-					if (!(!Butt15.m_isLargeAperture)) { Butt15.m_isLargeAperture = false; }
-					if (!(!Butt16.m_isLargeAperture)) { Butt16.m_isLargeAperture = false; }
-					if (!(!Butt17.m_isLargeAperture)) { Butt17.m_isLargeAperture = false; }
-					if (!(!Butt18.m_isLargeAperture)) { Butt18.m_isLargeAperture = false; }
-					if (!(!Butt19.m_isLargeAperture)) { Butt19.m_isLargeAperture = false; }
+					if (Butt11.m_isLargeAperture) { Butt11.m_isLargeAperture = false; }
+					if (Butt12.m_isLargeAperture) { Butt12.m_isLargeAperture = false; }
+					if (Butt13.m_isLargeAperture) { Butt13.m_isLargeAperture = false; }
+					if (Butt14.m_isLargeAperture) { Butt14.m_isLargeAperture = false; }
+					if (Butt15.m_isLargeAperture) { Butt15.m_isLargeAperture = false; }
+					if (Butt16.m_isLargeAperture) { Butt16.m_isLargeAperture = false; }
+					if (Butt17.m_isLargeAperture) { Butt17.m_isLargeAperture = false; }
+					if (Butt18.m_isLargeAperture) { Butt18.m_isLargeAperture = false; }
+					if (Butt19.m_isLargeAperture) { Butt19.m_isLargeAperture = false; }
 					if (ButtLev2.Flipsight.transform.localEulerAngles.x > 55) { ButtLev2.m_isLargeAperture = true; }
 				}
 				if (!ButtLev3.m_isLargeAperture)
 				{
-					if (!(!Butt21.m_isLargeAperture)) { Butt21.m_isLargeAperture = false; }
-					if (!(!Butt22.m_isLargeAperture)) { Butt22.m_isLargeAperture = false; }
-					if (!(!Butt23.m_isLargeAperture)) { Butt23.m_isLargeAperture = false; }
-					if (!(!Butt24.m_isLargeAperture)) { Butt24.m_isLargeAperture = false; }
-					if (!(!Butt25.m_isLargeAperture)) { Butt25.m_isLargeAperture = false; }
-					if (!(!Butt26.m_isLargeAperture)) { Butt26.m_isLargeAperture = false; }
-					if (!(!Butt27.m_isLargeAperture)) { Butt27.m_isLargeAperture = false; }
-					if (!(!Butt28.m_isLargeAperture)) { Butt28.m_isLargeAperture = false; }
-					if (!(!Butt29.m_isLargeAperture)) { Butt29.m_isLargeAperture = false; }
+					if (Butt21.m_isLargeAperture) { Butt21.m_isLargeAperture = false; }
+					if (Butt22.m_isLargeAperture) { Butt22.m_isLargeAperture = false; }
+					if (Butt23.m_isLargeAperture) { Butt23.m_isLargeAperture = false; }
+					if (Butt24.m_isLargeAperture) { Butt24.m_isLargeAperture = false; }
+					if (Butt25.m_isLargeAperture) { Butt25.m_isLargeAperture = false; }
+					if (Butt26.m_isLargeAperture) { Butt26.m_isLargeAperture = false; }
+					if (Butt27.m_isLargeAperture) { Butt27.m_isLargeAperture = false; }
+					if (Butt28.m_isLargeAperture) { Butt28.m_isLargeAperture = false; }
+					if (Butt29.m_isLargeAperture) { Butt29.m_isLargeAperture = false; }
 					if (ButtLev3.Flipsight.transform.localEulerAngles.x > 55) { ButtLev3.m_isLargeAperture = true; }
 
 				}
 				if (!ButtLev4.m_isLargeAperture)
 				{
-					if (!(!Butt31.m_isLargeAperture)) { Butt31.m_isLargeAperture = false; }
-					if (!(!Butt32.m_isLargeAperture)) { Butt32.m_isLargeAperture = false; }
-					if (!(!Butt33.m_isLargeAperture)) { Butt33.m_isLargeAperture = false; }
-					if (!(!Butt34.m_isLargeAperture)) { Butt34.m_isLargeAperture = false; }
-					if (!(!Butt35.m_isLargeAperture)) { Butt35.m_isLargeAperture = false; }
-					if (!(!Butt36.m_isLargeAperture)) { Butt36.m_isLargeAperture = false; }
-					if (!(!Butt37.m_isLargeAperture)) { Butt37.m_isLargeAperture = false; }
-					if (!(!Butt38.m_isLargeAperture)) { Butt38.m_isLargeAperture = false; }
-					if (!(!Butt39.m_isLargeAperture)) { Butt39.m_isLargeAperture = false; }
+					if (Butt31.m_isLargeAperture) { Butt31.m_isLargeAperture = false; }
+					if (Butt32.m_isLargeAperture) { Butt32.m_isLargeAperture = false; }
+					if (Butt33.m_isLargeAperture) { Butt33.m_isLargeAperture = false; }
+					if (Butt34.m_isLargeAperture) { Butt34.m_isLargeAperture = false; }
+					if (Butt35.m_isLargeAperture) { Butt35.m_isLargeAperture = false; }
+					if (Butt36.m_isLargeAperture) { Butt36.m_isLargeAperture = false; }
+					if (Butt37.m_isLargeAperture) { Butt37.m_isLargeAperture = false; }
+					if (Butt38.m_isLargeAperture) { Butt38.m_isLargeAperture = false; }
+					if (Butt39.m_isLargeAperture) { Butt39.m_isLargeAperture = false; }
 					if (ButtLev4.Flipsight.transform.localEulerAngles.x > 55) { ButtLev4.m_isLargeAperture = true; }
 
 				}
 				if (!ButtLev5.m_isLargeAperture)
 				{
-					if (!(!Butt41.m_isLargeAperture)) { Butt41.m_isLargeAperture = false; }
-					if (!(!Butt42.m_isLargeAperture)) { Butt42.m_isLargeAperture = false; }
-					if (!(!Butt43.m_isLargeAperture)) { Butt43.m_isLargeAperture = false; }
-					if (!(!Butt44.m_isLargeAperture)) { Butt44.m_isLargeAperture = false; }
-					if (!(!Butt45.m_isLargeAperture)) { Butt45.m_isLargeAperture = false; }
-					if (!(!Butt46.m_isLargeAperture)) { Butt46.m_isLargeAperture = false; }
-					if (!(!Butt47.m_isLargeAperture)) { Butt47.m_isLargeAperture = false; }
-					if (!(!Butt48.m_isLargeAperture)) { Butt48.m_isLargeAperture = false; }
-					if (!(!Butt49.m_isLargeAperture)) { Butt49.m_isLargeAperture = false; }
+					if (Butt41.m_isLargeAperture) { Butt41.m_isLargeAperture = false; }
+					if (Butt42.m_isLargeAperture) { Butt42.m_isLargeAperture = false; }
+					if (Butt43.m_isLargeAperture) { Butt43.m_isLargeAperture = false; }
+					if (Butt44.m_isLargeAperture) { Butt44.m_isLargeAperture = false; }
+					if (Butt45.m_isLargeAperture) { Butt45.m_isLargeAperture = false; }
+					if (Butt46.m_isLargeAperture) { Butt46.m_isLargeAperture = false; }
+					if (Butt47.m_isLargeAperture) { Butt47.m_isLargeAperture = false; }
+					if (Butt48.m_isLargeAperture) { Butt48.m_isLargeAperture = false; }
+					if (Butt49.m_isLargeAperture) { Butt49.m_isLargeAperture = false; }
 					if (ButtLev5.Flipsight.transform.localEulerAngles.x > 55) { ButtLev5.m_isLargeAperture = true; }
 
 				}
 				if (!ButtLev6.m_isLargeAperture)
 				{
-					if (!(!Butt51.m_isLargeAperture)) { Butt51.m_isLargeAperture = false; }
-					if (!(!Butt52.m_isLargeAperture)) { Butt52.m_isLargeAperture = false; }
-					if (!(!Butt53.m_isLargeAperture)) { Butt53.m_isLargeAperture = false; }
-					if (!(!Butt54.m_isLargeAperture)) { Butt54.m_isLargeAperture = false; }
-					if (!(!Butt55.m_isLargeAperture)) { Butt55.m_isLargeAperture = false; }
-					if (!(!Butt56.m_isLargeAperture)) { Butt56.m_isLargeAperture = false; }
-					if (!(!Butt57.m_isLargeAperture)) { Butt57.m_isLargeAperture = false; }
-					if (!(!Butt58.m_isLargeAperture)) { Butt58.m_isLargeAperture = false; }
-					if (!(!Butt59.m_isLargeAperture)) { Butt59.m_isLargeAperture = false; }
+					if (Butt51.m_isLargeAperture) { Butt51.m_isLargeAperture = false; }
+					if (Butt52.m_isLargeAperture) { Butt52.m_isLargeAperture = false; }
+					if (Butt53.m_isLargeAperture) { Butt53.m_isLargeAperture = false; }
+					if (Butt54.m_isLargeAperture) { Butt54.m_isLargeAperture = false; }
+					if (Butt55.m_isLargeAperture) { Butt55.m_isLargeAperture = false; }
+					if (Butt56.m_isLargeAperture) { Butt56.m_isLargeAperture = false; }
+					if (Butt57.m_isLargeAperture) { Butt57.m_isLargeAperture = false; }
+					if (Butt58.m_isLargeAperture) { Butt58.m_isLargeAperture = false; }
+					if (Butt59.m_isLargeAperture) { Butt59.m_isLargeAperture = false; }
 					if (ButtLev6.Flipsight.transform.localEulerAngles.x > 55) { ButtLev6.m_isLargeAperture = true; }
 
 				}
