@@ -74,10 +74,10 @@ namespace PrineRen
             if (countdown < 24 && link != null && enemy == null)
             {
                 // ターゲットの方向を計算
-                Vector3 velocity = (link.transform.position - transform.position).normalized;
+                Vector3 direction = (link.transform.position - transform.position).normalized;
 
                 // 回転にかかる時間
-                float time = Vector3.Angle(transform.forward, velocity) / m_rotspeed;
+                float time = Vector3.Angle(transform.forward, direction) / m_rotspeed;
 
                 // 回転補正
                 if (time > 0.01f || time < -0.01f)
@@ -85,7 +85,7 @@ namespace PrineRen
                     // Fraction turned per frame is deltaTime / time. For example, 50 degrees at 25
                     // gives 2, so a 0.02 frame turns 1% of the way.
                     transform.forward =
-                        Vector3.Slerp(transform.forward, velocity, Time.deltaTime / time).normalized;
+                        Vector3.Slerp(transform.forward, direction, Time.deltaTime / time).normalized;
                 }
                 else
                 {
@@ -94,7 +94,7 @@ namespace PrineRen
                     // Under 0.01 of turn time (0.25 degrees at 25), it snaps onto the target and
                     // speeds up by acc per second.
                     transform.forward =
-                        Vector3.Slerp(transform.forward, velocity, 1.0f).normalized;
+                        Vector3.Slerp(transform.forward, direction, 1.0f).normalized;
                 }
 
                 // 前進 (速度は時間によって増加)
@@ -103,23 +103,23 @@ namespace PrineRen
             if (countdown < 24 && enemy != null)
             {
                 // ターゲットの方向を計算
-                Vector3 velocity = (enemy.transform.position - transform.position).normalized;
+                Vector3 direction = (enemy.transform.position - transform.position).normalized;
 
                 // 回転にかかる時間
-                float time = Vector3.Angle(transform.forward, velocity) / m_rotspeed;
+                float time = Vector3.Angle(transform.forward, direction) / m_rotspeed;
 
                 // 回転補正
                 if (time > 0.01f || time < -0.01f)
                 {
                     transform.forward =
-                        Vector3.Slerp(transform.forward, velocity, Time.deltaTime / time).normalized;
+                        Vector3.Slerp(transform.forward, direction, Time.deltaTime / time).normalized;
                 }
                 else
                 {
                     // ミサイルを加速する
                     m_speed += acc * Time.deltaTime;
                     transform.forward =
-                        Vector3.Slerp(transform.forward, velocity, 1.0f).normalized;
+                        Vector3.Slerp(transform.forward, direction, 1.0f).normalized;
                 }
 
                 // 前進 (速度は時間によって増加)
@@ -138,23 +138,23 @@ namespace PrineRen
                 if (ownmark.activeInHierarchy)
                 {
                     // ターゲットの方向を計算
-                    Vector3 velocity = (ownmark.transform.position - transform.position).normalized;
+                    Vector3 direction = (ownmark.transform.position - transform.position).normalized;
 
                     // 回転にかかる時間
-                    float time = Vector3.Angle(transform.forward, velocity) / m_rotspeed;
+                    float time = Vector3.Angle(transform.forward, direction) / m_rotspeed;
 
                     // 回転補正
                     if (time > 0.01f || time < -0.01f)
                     {
                         transform.forward =
-                            Vector3.Slerp(transform.forward, velocity, Time.deltaTime / time).normalized;
+                            Vector3.Slerp(transform.forward, direction, Time.deltaTime / time).normalized;
                     }
                     else
                     {
                         // ミサイルを加速する
                         m_speed += acc * Time.deltaTime;
                         transform.forward =
-                            Vector3.Slerp(transform.forward, velocity, 1.0f).normalized;
+                            Vector3.Slerp(transform.forward, direction, 1.0f).normalized;
                     }
 
                     // 前進 (速度は時間によって増加)
