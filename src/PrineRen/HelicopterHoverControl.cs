@@ -190,111 +190,111 @@ namespace PrineRen
                 // this run once per hook, not once per tick.
                 if (hookObj1.GetComponent<SpringJoint>() == null)
                 {
-                    SpringJoint fj = hookObj1.AddComponent<SpringJoint>();
-                    fj.autoConfigureConnectedAnchor = false;
-                    fj.spring = 1000f;
-                    fj.damper = 10f;
-                    fj.maxDistance = 15f;
-                    fj.minDistance = 0f;
-                    fj.connectedBody = plane.GetComponent<Rigidbody>();  
-                    fj.connectedAnchor = Vector3.zero;
-                    fj.anchor = Vector3.zero;
+                    SpringJoint joint = hookObj1.AddComponent<SpringJoint>();
+                    joint.autoConfigureConnectedAnchor = false;
+                    joint.spring = 1000f;
+                    joint.damper = 10f;
+                    joint.maxDistance = 15f;
+                    joint.minDistance = 0f;
+                    joint.connectedBody = plane.GetComponent<Rigidbody>();  
+                    joint.connectedAnchor = Vector3.zero;
+                    joint.anchor = Vector3.zero;
                 }
                 if (hookObj2.GetComponent<SpringJoint>() == null)
                 {
-                    SpringJoint fj = hookObj2.AddComponent<SpringJoint>();
-                    fj.autoConfigureConnectedAnchor = false;
-                    fj.spring = 1000f;
-                    fj.damper = 10f;
-                    fj.maxDistance = 15f;
-                    fj.minDistance = 0f;
-                    fj.connectedBody = plane.GetComponent<Rigidbody>();  
-                    fj.connectedAnchor = Vector3.zero;
-                    fj.anchor = Vector3.zero;
+                    SpringJoint joint = hookObj2.AddComponent<SpringJoint>();
+                    joint.autoConfigureConnectedAnchor = false;
+                    joint.spring = 1000f;
+                    joint.damper = 10f;
+                    joint.maxDistance = 15f;
+                    joint.minDistance = 0f;
+                    joint.connectedBody = plane.GetComponent<Rigidbody>();  
+                    joint.connectedAnchor = Vector3.zero;
+                    joint.anchor = Vector3.zero;
                 }
                 if (hookObj3.GetComponent<SpringJoint>() == null)
                 {
-                    SpringJoint fj = hookObj3.AddComponent<SpringJoint>();
-                    fj.autoConfigureConnectedAnchor = false;
-                    fj.spring = 1000f;
-                    fj.damper = 10f;
-                    fj.maxDistance = 15f;
-                    fj.minDistance = 0f;
-                    fj.connectedBody = plane.GetComponent<Rigidbody>();  
-                    fj.connectedAnchor = Vector3.zero;
-                    fj.anchor = Vector3.zero;
+                    SpringJoint joint = hookObj3.AddComponent<SpringJoint>();
+                    joint.autoConfigureConnectedAnchor = false;
+                    joint.spring = 1000f;
+                    joint.damper = 10f;
+                    joint.maxDistance = 15f;
+                    joint.minDistance = 0f;
+                    joint.connectedBody = plane.GetComponent<Rigidbody>();  
+                    joint.connectedAnchor = Vector3.zero;
+                    joint.anchor = Vector3.zero;
                 }
                 if (hookObj4.GetComponent<SpringJoint>() == null)
                 {
-                    SpringJoint fj = hookObj4.AddComponent<SpringJoint>();
-                    fj.autoConfigureConnectedAnchor = false;
-                    fj.spring = 1000f;
-                    fj.damper = 10f;
-                    fj.maxDistance = 15f;
-                    fj.minDistance = 0f;
-                    fj.connectedBody = plane.GetComponent<Rigidbody>();  
-                    fj.connectedAnchor = Vector3.zero;
-                    fj.anchor = Vector3.zero;
+                    SpringJoint joint = hookObj4.AddComponent<SpringJoint>();
+                    joint.autoConfigureConnectedAnchor = false;
+                    joint.spring = 1000f;
+                    joint.damper = 10f;
+                    joint.maxDistance = 15f;
+                    joint.minDistance = 0f;
+                    joint.connectedBody = plane.GetComponent<Rigidbody>();  
+                    joint.connectedAnchor = Vector3.zero;
+                    joint.anchor = Vector3.zero;
                 }
                 // Each hook then gets a second, softer spring to the next hook round. The count
                 // allows for the airframe spring above, so this too runs once per hook.
                 if (hookObj1.GetComponents<SpringJoint>().Length < 2)
                 {
-                    SpringJoint fj = hookObj1.AddComponent<SpringJoint>();
-                    fj.autoConfigureConnectedAnchor = false;
-                    fj.spring = 100f;
-                    fj.damper = 10f;
-                    fj.maxDistance = 2f;
-                    fj.minDistance = 0f;
-                    fj.connectedBody = hookObj2.GetComponent<Rigidbody>();  
-                    fj.connectedAnchor = Vector3.zero;
-                    fj.anchor = Vector3.zero;
+                    SpringJoint joint = hookObj1.AddComponent<SpringJoint>();
+                    joint.autoConfigureConnectedAnchor = false;
+                    joint.spring = 100f;
+                    joint.damper = 10f;
+                    joint.maxDistance = 2f;
+                    joint.minDistance = 0f;
+                    joint.connectedBody = hookObj2.GetComponent<Rigidbody>();  
+                    joint.connectedAnchor = Vector3.zero;
+                    joint.anchor = Vector3.zero;
                 }
                 if (hookObj2.GetComponents<SpringJoint>().Length < 2)
                 {
-                    SpringJoint fj = hookObj2.AddComponent<SpringJoint>();
-                    fj.autoConfigureConnectedAnchor = false;
-                    fj.spring = 100f;
-                    fj.damper = 10f;
-                    fj.maxDistance = 2f;
-                    fj.minDistance = 0f;
-                    fj.connectedBody = hookObj3.GetComponent<Rigidbody>();  
-                    fj.connectedAnchor = Vector3.zero;
-                    fj.anchor = Vector3.zero;
+                    SpringJoint joint = hookObj2.AddComponent<SpringJoint>();
+                    joint.autoConfigureConnectedAnchor = false;
+                    joint.spring = 100f;
+                    joint.damper = 10f;
+                    joint.maxDistance = 2f;
+                    joint.minDistance = 0f;
+                    joint.connectedBody = hookObj3.GetComponent<Rigidbody>();  
+                    joint.connectedAnchor = Vector3.zero;
+                    joint.anchor = Vector3.zero;
                 }
                 if (hookObj3.GetComponents<SpringJoint>().Length < 2)
                 {
-                    SpringJoint fj = hookObj3.AddComponent<SpringJoint>();
-                    fj.autoConfigureConnectedAnchor = false;
-                    fj.spring = 100f;
-                    fj.damper = 10f;
-                    fj.maxDistance = 2f;
-                    fj.minDistance = 0f;
-                    fj.connectedBody = hookObj4.GetComponent<Rigidbody>();  
-                    fj.connectedAnchor = Vector3.zero;
-                    fj.anchor = Vector3.zero;
+                    SpringJoint joint = hookObj3.AddComponent<SpringJoint>();
+                    joint.autoConfigureConnectedAnchor = false;
+                    joint.spring = 100f;
+                    joint.damper = 10f;
+                    joint.maxDistance = 2f;
+                    joint.minDistance = 0f;
+                    joint.connectedBody = hookObj4.GetComponent<Rigidbody>();  
+                    joint.connectedAnchor = Vector3.zero;
+                    joint.anchor = Vector3.zero;
                 }
                 if (hookObj4.GetComponents<SpringJoint>().Length < 2)
                 {
-                    SpringJoint fj = hookObj4.AddComponent<SpringJoint>();
-                    fj.autoConfigureConnectedAnchor = false;
-                    fj.spring = 100f;
-                    fj.damper = 10f;
-                    fj.maxDistance = 2f;
-                    fj.minDistance = 0f;
-                    fj.connectedBody = hookObj1.GetComponent<Rigidbody>();  
-                    fj.connectedAnchor = Vector3.zero;
-                    fj.anchor = Vector3.zero;
+                    SpringJoint joint = hookObj4.AddComponent<SpringJoint>();
+                    joint.autoConfigureConnectedAnchor = false;
+                    joint.spring = 100f;
+                    joint.damper = 10f;
+                    joint.maxDistance = 2f;
+                    joint.minDistance = 0f;
+                    joint.connectedBody = hookObj1.GetComponent<Rigidbody>();  
+                    joint.connectedAnchor = Vector3.zero;
+                    joint.anchor = Vector3.zero;
                 }
             }
             // Hooks are looked up every tick by their tag and exact name. This is how freshly
             // spawned copies get picked up one tick after Instantiate. If several objects share a
             // name, the last one found wins.
-            GameObject[] wlag = GameObject.FindGameObjectsWithTag("PlayerHand");
-            foreach (var obj in wlag) {if (obj.name == hookname1) {hookObj1 = obj;}}
-            foreach (var obj in wlag) {if (obj.name == hookname2) {hookObj2 = obj;}}
-            foreach (var obj in wlag) {if (obj.name == hookname3) {hookObj3 = obj;}}
-            foreach (var obj in wlag) {if (obj.name == hookname4) {hookObj4 = obj;}}
+            GameObject[] playerHandObjects = GameObject.FindGameObjectsWithTag("PlayerHand");
+            foreach (var obj in playerHandObjects) {if (obj.name == hookname1) {hookObj1 = obj;}}
+            foreach (var obj in playerHandObjects) {if (obj.name == hookname2) {hookObj2 = obj;}}
+            foreach (var obj in playerHandObjects) {if (obj.name == hookname3) {hookObj3 = obj;}}
+            foreach (var obj in playerHandObjects) {if (obj.name == hookname4) {hookObj4 = obj;}}
             // The held flag turns one grab into a single toggle. ForceBreakInteraction drops the
             // handle at once, and nothing toggles again until the handle has been released, which
             // clears held further down.
