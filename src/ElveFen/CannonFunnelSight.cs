@@ -403,7 +403,7 @@ namespace ElveFen
             if (renderWidth <= 0) renderWidth = camera.pixelWidth;
             if (renderHeight <= 0) renderHeight = camera.pixelHeight;
 
-            Vector3 eye = Head != null ? Head.position : renderView.inverse.MultiplyPoint3x4(Vector3.zero);
+            Vector3 eye = Head != null ? Head.position : renderEyePosition;
             float eyeForwardDistance = Vector3.Dot(eye - transform.position, transform.forward);
             // The window is placed only on the first rendered frame after enabling; if the head is
             // already beyond windowDistance, it is pushed in front of the head.
@@ -566,7 +566,6 @@ namespace ElveFen
             targetWingspan = 5f;
             projectionDistance = 100f;
             sampleCount = Mathf.Clamp(sampleCount, 10, 512);
-            targetWingspan = 5f;
             windowSize = new Vector2(Mathf.Max(0.001f, windowSize.x), Mathf.Max(0.001f, windowSize.y));
             // The window must stay in front of the 100 m projection plane.
             windowDistance = Mathf.Min(windowDistance, projectionDistance - 0.01f);
